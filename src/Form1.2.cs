@@ -693,6 +693,10 @@ WHERE UrunId = @id;", con))
                 textBoxFTPkullanici.Text = ayar.FTPKullanici ?? "";
                 textBoxFTPsifre.Text = ayar.FTPSifre ?? "";
                 textBoxSERVERip.Text = ayar.ServerIp ?? "";
+
+                uygulamaRengi = ayar.UygulamaRengi ?? "";
+                if (!string.IsNullOrWhiteSpace(uygulamaRengi))
+                    UygulamaRenginiUygula(System.Drawing.ColorTranslator.FromHtml(uygulamaRengi));
             }
             catch (Exception ex)
             {
@@ -744,7 +748,8 @@ WHERE UrunId = @id;", con))
                     SonBugunIslenenId = sonBugunIslenenId,
                     FTPKullanici = textBoxFTPkullanici.Text.Trim(),
                     FTPSifre = textBoxFTPsifre.Text.Trim(),
-                    ServerIp = textBoxSERVERip.Text.Trim()
+                    ServerIp = textBoxSERVERip.Text.Trim(),
+                    UygulamaRengi = uygulamaRengi
                 };
 
                 var json = JsonConvert.SerializeObject(

@@ -150,6 +150,89 @@ namespace B2BPanel
             }
         }
 
+        private async Task SiparisKontrolEtAsync()
+        {
+            try
+            {
+                if (string.IsNullOrWhiteSpace(dbAdi))
+                    return;
+
+                int yeniSiparis;
+                int enBuyukId;
+
+                using (SqlConnection con = new SqlConnection(BuildSqlConnectionString()))
+                using (SqlCommand cmd = new SqlCommand(@"
+SELECT COUNT(*), ISNULL(MAX(Id), 0)
+FROM dbo.IslemOzetMusHareket
+WHERE islemTuru = 'SIPARIS'
+  AND Id > @sonId", con))
+                {
+                    cmd.Parameters.Add("@sonId", SqlDbType.Int).Value = Math.Max(sonSiparisId, 0);
+
+                    await con.OpenAsync();
+
+                    using (SqlDataReader r = await cmd.ExecuteReaderAsync())
+                    {
+                        await r.ReadAsync();
+                        yeniSiparis = Convert.ToInt32(r[0]);
+                        enBuyukId = Convert.ToInt32(r[1]);
+                    }
+                }
+
+                // İlk kontrol yalnızca son sipariş Id'sini hatırlar.
+                if (sonSiparisId < 0)
+                {
+                    sonSiparisId = enBuyukId;
+                    return;
+                }
+
+                if (yeniSiparis > 0)
+                {
+                    sonSiparisId = enBuyukId;
+                    Log(yeniSiparis + " yeni sipariş var.");
+                    MessageBox.Show(yeniSiparis + " yeni sipariş var.");
+                }
+            }
+            catch (Exception ex)
+            {
+                Log("Sipariş kontrol hatası: " + ex.Message);
+            }
+        }
+
+        private async Task OnayBekleyenMusteriKontrolEtAsync()
+        {
+            try
+            {
+                if (string.IsNullOrWhiteSpace(dbAdi))
+                    return;
+
+                int bekleyen;
+
+                using (SqlConnection con = new SqlConnection(BuildSqlConnectionString()))
+                using (SqlCommand cmd = new SqlCommand(@"
+SELECT COUNT(*)
+FROM dbo.Musteriler
+WHERE MusteriAdi <> 'Fatura-'
+  AND MusteriAdi <> 'iptalMusteri'
+  AND ISNULL(sifre, '') LIKE '%_ONAY%'", con))
+                {
+                    await con.OpenAsync();
+                    bekleyen = Convert.ToInt32(await cmd.ExecuteScalarAsync());
+                }
+
+                if (bekleyen > 0 && bekleyen != sonGosterilenOnaySayisi)
+                {
+                    sonGosterilenOnaySayisi = bekleyen;
+                    Log(bekleyen + " müşteri onay bekliyor.");
+                    MessageBox.Show(bekleyen + " müşteri onay bekliyor.");
+                }
+            }
+            catch (Exception ex)
+            {
+                Log("Onay bekleyen müşteri kontrol hatası: " + ex.Message);
+            }
+        }
+
         private void InitLogUI()
         {
             try
@@ -798,7 +881,7 @@ namespace B2BPanel
             return "unknown";
         }
 
-        private byte[] ConvertToJpeg_SystemDrawing(byte[] input, long quality, int maxDim)
+        internal static byte[] ConvertToJpeg_SystemDrawing(byte[] input, long quality, int maxDim)
         {
             using (var inputStream = new MemoryStream(input))
             using (var source = Image.FromStream(inputStream, true, false))
@@ -849,7 +932,7 @@ namespace B2BPanel
             }
         }
 
-        private System.Drawing.Imaging.ImageCodecInfo GetEncoder(System.Drawing.Imaging.ImageFormat format)
+        private static System.Drawing.Imaging.ImageCodecInfo GetEncoder(System.Drawing.Imaging.ImageFormat format)
         {
             var codecs = System.Drawing.Imaging.ImageCodecInfo.GetImageDecoders();
             foreach (var c in codecs)
@@ -914,6 +997,81 @@ WHERE Id = 1", con))
             );
 
             form.ShowDialog();
+        }
+
+        private void button5_Click(object sender, EventArgs e)
+        {
+            using (ColorDialog renkSecici = new ColorDialog())
+            {
+                if (renkSecici.ShowDialog() != DialogResult.OK)
+                    return;
+
+                uygulamaRengi = ColorTranslator.ToHtml(renkSecici.Color);
+                UygulamaRenginiUygula(renkSecici.Color);
+                AyarlariKaydet(false, false);
+            }
+        }
+
+        private void UygulamaRenginiUygula(Color renk)
+        {
+            foreach (TabPage sayfa in tabControl1.TabPages)
+            {
+                sayfa.UseVisualStyleBackColor = false;
+                sayfa.BackColor = renk;
+            }
+        }
+
+        private async void button6_Click(object sender, EventArgs e)
+        {
+            using (OpenFileDialog dosyaSecici = new OpenFileDialog())
+            {
+                dosyaSecici.Filter = "Resim Dosyaları|*.jpg;*.jpeg;*.png;*.gif;*.bmp";
+
+                if (dosyaSecici.ShowDialog() != DialogResult.OK)
+                    return;
+
+                try
+                {
+                    string dosyaAdi = Path.GetFileName(dosyaSecici.FileName);
+
+                    await FtpYukleAsync(textBoxSERVERip.Text, textBoxFTPkullanici.Text.Trim(), textBoxFTPsifre.Text.Trim(),
+                        "httpdocs/uploads/markaresimleri/" + dosyaAdi, File.ReadAllBytes(dosyaSecici.FileName));
+
+                    MessageBox.Show("Marka resmi yüklendi: " + dosyaAdi);
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show("Marka resmi FTP yükleme hatası: " + ex.Message);
+                }
+            }
+        }
+
+        // UploadKullaniciBarkodToFtp gibi: sunucu ftp:// ile, pasif ve ikili kipte yükler.
+        internal static async Task FtpYukleAsync(string sunucu, string kullanici, string sifre, string uzakYol, byte[] veri)
+        {
+            string host = (sunucu ?? "").Trim();
+
+            if (!host.StartsWith("ftp://"))
+                host = "ftp://" + host;
+
+            host = host.TrimEnd('/');
+
+            var request = (System.Net.FtpWebRequest)System.Net.WebRequest.Create(host + "/" + uzakYol);
+            request.Method = System.Net.WebRequestMethods.Ftp.UploadFile;
+            request.Credentials = new System.Net.NetworkCredential(kullanici, sifre);
+            request.UseBinary = true;
+            request.UsePassive = true;
+            request.KeepAlive = false;
+            request.ContentLength = veri.Length;
+
+            using (Stream stream = await request.GetRequestStreamAsync())
+            {
+                await stream.WriteAsync(veri, 0, veri.Length);
+            }
+
+            using (var response = (System.Net.FtpWebResponse)await request.GetResponseAsync())
+            {
+            }
         }
     }
 }

@@ -47,6 +47,36 @@ namespace B2BPanel
             textBoxk15.Clear();
 
         }
+        private async Task AnakategoriComboDoldurAsync()
+        {
+            try
+            {
+                var kategoriler = new List<string>();
+
+                using (SqlConnection con = new SqlConnection(BuildSqlConnectionString()))
+                using (SqlCommand cmd = new SqlCommand(@"
+SELECT Kategori
+FROM dbo.UrunKategori
+ORDER BY Kategori", con))
+                {
+                    await con.OpenAsync();
+
+                    using (SqlDataReader r = await cmd.ExecuteReaderAsync())
+                    {
+                        while (await r.ReadAsync())
+                            kategoriler.Add(r["Kategori"].ToString());
+                    }
+                }
+
+                comboBoxAnakategori.Items.Clear();
+                comboBoxAnakategori.Items.AddRange(kategoriler.ToArray());
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("Kategori listesi alınamadı: " + ex.Message);
+            }
+        }
+
         private async Task<List<UrunKategori>> UrunKategorileriGetirAsync()
         {
             var liste = new List<UrunKategori>();
@@ -289,6 +319,29 @@ ORDER BY Id DESC
             {
                 MessageBox.Show("Müşteri listesi alınamadı : " + ex.Message);
             }
+        }
+
+        // Aynı müşteri numarası listede bir kez kalır: en küçük Id'li satır, giriş sayıları toplanır.
+        private Task MusteriTekrarlariniBirlestirAsync()
+        {
+            var tekrarlar = dataGridViewMusteriler.Rows
+                .Cast<DataGridViewRow>()
+                .Where(r => !r.IsNewRow && !string.IsNullOrWhiteSpace(Convert.ToString(r.Cells[1].Value)))
+                .GroupBy(r => Convert.ToString(r.Cells[1].Value).Trim())
+                .Where(g => g.Count() > 1)
+                .ToList();
+
+            foreach (var grup in tekrarlar)
+            {
+                var satirlar = grup.OrderBy(r => Convert.ToInt32(r.Cells[0].Value)).ToList();
+
+                satirlar[0].Cells["Grup1"].Value = satirlar.Sum(r => Convert.ToInt64(r.Cells["Grup1"].Value));
+
+                foreach (DataGridViewRow fazla in satirlar.Skip(1))
+                    dataGridViewMusteriler.Rows.Remove(fazla);
+            }
+
+            return Task.CompletedTask;
         }
 
         private async void KaydetItem_Click(object sender, EventArgs e)
@@ -683,6 +736,34 @@ WHERE S.Sira > 1;
             }
         }
 
+
+        private async void buttonPasifAra_Click(object sender, EventArgs e)
+        {
+            await PasifUrunleriListeleAsync(textBoxPasifAra.Text);
+        }
+
+        private async void textBoxPasifAra_KeyDown(object sender, KeyEventArgs e)
+        {
+            if (e.KeyCode != Keys.Enter)
+                return;
+
+            e.SuppressKeyPress = true;
+            await PasifUrunleriListeleAsync(textBoxPasifAra.Text);
+        }
+
+        private void dataGridViewPasifUrunler_CellMouseClick(object sender, DataGridViewCellMouseEventArgs e)
+        {
+            if (e.RowIndex < 0)
+                return;
+
+            string barkod = Convert.ToString(dataGridViewPasifUrunler.Rows[e.RowIndex].Cells["Barkod"].Value);
+
+            if (string.IsNullOrWhiteSpace(barkod))
+                return;
+
+            ServerUrunKarti kart = new ServerUrunKarti(barkod, textBoxDB.Text.Trim());
+            kart.Show();
+        }
 
         private async void dataGridViewSiparisGec_CellEndEdit(object sender,
     DataGridViewCellEventArgs e)

@@ -162,6 +162,8 @@ namespace B2BPanel
             resimRobotTimer = new Timer(components);
             tabPage7 = new TabPage();
             dataGridViewSanalPos = new DataGridView();
+            contextMenuStripMusteri = new ContextMenuStrip(components);
+            KaydetItem = new ToolStripMenuItem();
             tabControl1.SuspendLayout();
             tabPage1.SuspendLayout();
             ((ISupportInitialize)webViewSiparis).BeginInit();
@@ -190,6 +192,7 @@ namespace B2BPanel
             ((ISupportInitialize)pictureBox1).BeginInit();
             tabPage7.SuspendLayout();
             ((ISupportInitialize)dataGridViewSanalPos).BeginInit();
+            contextMenuStripMusteri.SuspendLayout();
             SuspendLayout();
             // tabControl1
             tabControl1.Controls.Add(tabPage1);
@@ -274,6 +277,7 @@ namespace B2BPanel
             webViewResimRobot.Size = new Size(1248, 696);
             webViewResimRobot.TabIndex = 0;
             webViewResimRobot.ZoomFactor = 1D;
+            webViewResimRobot.NavigationCompleted += WebViewResimRobot_NavigationCompleted;
             // tabPage3
             tabPage3.Controls.Add(splitContainerSiparis);
             tabPage3.Location = new Point(4, 25);
@@ -396,6 +400,7 @@ namespace B2BPanel
             dataGridViewMusteriler.Size = new Size(1248, 631);
             dataGridViewMusteriler.TabIndex = 0;
             dataGridViewMusteriler.CellMouseDown += dataGridViewMusteriler_CellMouseDown;
+            dataGridViewMusteriler.ContextMenuStrip = contextMenuStripMusteri;
             // Id
             Id.HeaderText = "id";
             Id.MinimumWidth = 6;
@@ -644,6 +649,8 @@ namespace B2BPanel
             comboBoxAnakategori.TabIndex = 33;
             comboBoxAnakategori.SelectedIndexChanged += comboBoxAnakategori_SelectedIndexChanged;
             comboBoxAnakategori.KeyDown += comboBoxAnakategori_KeyDown;
+            comboBoxAnakategori.Enter += comboBoxAnakategori_Enter;
+            comboBoxAnakategori.Leave += textBoxAnakategori_Leave;
             // button1
             button1.Location = new Point(384, 431);
             button1.Name = "button1";
@@ -759,6 +766,7 @@ namespace B2BPanel
             buttonTumDbTara.TabIndex = 5;
             buttonTumDbTara.Text = "Tüm Ürünlere Bak Resimsizlere Resim Yükle";
             buttonTumDbTara.UseVisualStyleBackColor = true;
+            buttonTumDbTara.Click += buttonTumDbTara_Click;
             // textBoxk10
             textBoxk10.Location = new Point(13, 584);
             textBoxk10.Name = "textBoxk10";
@@ -1465,6 +1473,17 @@ namespace B2BPanel
             siparisTimer.Enabled = true;
             siparisTimer.Interval = 300000;
             siparisTimer.Tick += siparisTimer_Tick;
+            // resimRobotTimer
+            resimRobotTimer.Tick += resimRobotTimer_Tick;
+            // contextMenuStripMusteri
+            contextMenuStripMusteri.Items.AddRange(new ToolStripItem[] { KaydetItem });
+            contextMenuStripMusteri.Name = "contextMenuStripMusteri";
+            contextMenuStripMusteri.Size = new Size(123, 28);
+            // KaydetItem
+            KaydetItem.Name = "KaydetItem";
+            KaydetItem.Size = new Size(122, 24);
+            KaydetItem.Text = "Kaydet";
+            KaydetItem.Click += KaydetItem_Click;
             // tabPage7
             tabPage7.Controls.Add(dataGridViewSanalPos);
             tabPage7.Location = new Point(4, 25);
@@ -1524,7 +1543,171 @@ namespace B2BPanel
             ((ISupportInitialize)pictureBox1).EndInit();
             tabPage7.ResumeLayout(false);
             ((ISupportInitialize)dataGridViewSanalPos).EndInit();
+            contextMenuStripMusteri.ResumeLayout(false);
             ResumeLayout(false);
         }
+
+        /// <summary>
+        /// Kullanılan kaynakları temizler.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        private IContainer components = null;
+        private TabControl tabControl1;
+        private TabPage tabPage1;
+        private WebView2 webViewSiparis;
+        private TabPage tabPage5;
+        private WebView2 webViewSite;
+        private TabPage tabPage2;
+        private RichTextBox richTextBoxLOG;
+        private WebView2 webViewResimRobot;
+        private TabPage tabPage3;
+        private SplitContainer splitContainerSiparis;
+        private Label label20;
+        private Label label19;
+        private Label label18;
+        private Button buttonMusteriYenile;
+        private Button buttonMusteriKaydet;
+        private Button buttonMusteriDetay;
+        private Button buttonMusterileriGetir;
+        private ComboBox comboBoxOnayDurumu;
+        private TextBox textBoxMusteriNo;
+        private TextBox textBoxTelefon;
+        private TextBox textBoxFirmaAdi;
+        private TextBox textBoxMusteriAdi;
+        private DataGridView dataGridViewMusteriler;
+        private DataGridViewTextBoxColumn Id;
+        private DataGridViewTextBoxColumn MusteriNo;
+        private DataGridViewTextBoxColumn MusteriAdi;
+        private DataGridViewTextBoxColumn FirmaAdi;
+        private DataGridViewTextBoxColumn Telefon;
+        private DataGridViewTextBoxColumn Eposta;
+        private DataGridViewTextBoxColumn Adres;
+        private DataGridViewTextBoxColumn sifre;
+        private DataGridViewTextBoxColumn VergiDairesi;
+        private DataGridViewTextBoxColumn VergiNumarasi;
+        private DataGridViewTextBoxColumn FaturaAdres;
+        private DataGridViewTextBoxColumn Risklimit;
+        private DataGridViewTextBoxColumn Grup1;
+        private TabPage tabPage4;
+        private GroupBox groupBox2;
+        private DataGridView dataGridViewPasifUrunler;
+        private Panel panel2;
+        private Label label21;
+        private Button buttonPasifAra;
+        private TextBox textBoxPasifAra;
+        private GroupBox groupBox1;
+        private DataGridView dataGridViewSiparisGec;
+        private Button buttonUrunBirlestir;
+        private Panel panel1;
+        private CheckBox checkBoxPasifAktif;
+        private Button buttonAyarla;
+        private Button button6;
+        private Button button5;
+        private ComboBox comboBoxAnakategori;
+        private Button button1;
+        private Panel panelMaster;
+        private Label labelMaster;
+        private Label label17;
+        private TextBox textBoxMaster;
+        private Label label5;
+        private TextBox textBoxk15;
+        private Label label4;
+        private Button buttonBannerDegis;
+        private Label label3;
+        private TextBox textBoxk14;
+        private TextBox textBoxSERVERip;
+        private TextBox textBoxk13;
+        private TextBox textBoxFTPsifre;
+        private TextBox textBoxk12;
+        private TextBox textBoxFTPkullanici;
+        private TextBox textBoxk11;
+        private Button buttonTumDbTara;
+        private TextBox textBoxk10;
+        private Label label2;
+        private TextBox textBoxk9;
+        private TextBox textBoxDB;
+        private TextBox textBoxk8;
+        private Button buttonAyarKaydet;
+        private TextBox textBoxk7;
+        private TextBox textBoxDomain;
+        private Label label1;
+        private TextBox textBoxk6;
+        private TextBox textBoxDomain2;
+        private TextBox textBoxk5;
+        private TextBox textBoxk4;
+        private TextBox textBoxk3;
+        private TextBox textBoxk2;
+        private Label label7;
+        private TextBox textBoxk1;
+        private Label label6;
+        private Button buttonKategoriDegis;
+        private TabPage tabPage6;
+        private Button button4;
+        private Panel panel5;
+        private PictureBox pictureBoxQRkullanici;
+        private DataGridView YetgilendirmedataGridView;
+        private DataGridViewTextBoxColumn Column1;
+        private DataGridViewTextBoxColumn Column2;
+        private DataGridViewTextBoxColumn Column3;
+        private Button button3;
+        private Label LisansLabel;
+        private Label label43;
+        private Label label28;
+        private Label label29;
+        private Label label30;
+        private ComboBox comboBox6;
+        private ComboBox comboBox5;
+        private ComboBox comboBox4;
+        private Label label27;
+        private ComboBox SubeComboBox;
+        private PictureBox pictureBox1;
+        private Label label26;
+        private Label label25;
+        private Label label24;
+        private ComboBox comboBox3;
+        private ComboBox comboBox2;
+        private ComboBox comboBox1;
+        private TextBox BarkodtextBox1;
+        private Label label9;
+        private Label idlabel9;
+        private MaskedTextBox TelefonmaskedTextBox1;
+        private CheckBox checkBox11;
+        private CheckBox checkBox10;
+        private CheckBox checkBox9;
+        private CheckBox checkBox8;
+        private CheckBox checkBox7;
+        private CheckBox checkBox6;
+        private CheckBox checkBox5;
+        private CheckBox checkBox4;
+        private CheckBox checkBox3;
+        private CheckBox checkBox2;
+        private Button button2;
+        private TextBox TekrarSifretextBox5;
+        private TextBox SifretextBox4;
+        private TextBox KullaniciAditextBox3;
+        private TextBox EpostatextBox2;
+        private TextBox AdSoyadtextBox1;
+        private Label label8;
+        private Label label10;
+        private Label label11;
+        private Label label12;
+        private Label label13;
+        private Label label14;
+        private Label label15;
+        private Label label16;
+        private Timer siparisTimer;
+        private Timer resimRobotTimer;
+        private TabPage tabPage7;
+        private DataGridView dataGridViewSanalPos;
+        private ContextMenuStrip contextMenuStripMusteri;
+        private ToolStripMenuItem KaydetItem;
     }
 }

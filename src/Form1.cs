@@ -1,7 +1,10 @@
 using Microsoft.Web.WebView2.Core;
 using System;
+using System.Configuration;
 using System.Data;
 using System.Data.SqlClient;
+using System.IO;
+using System.Net.Http;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using Newtonsoft.Json;
@@ -13,6 +16,73 @@ namespace B2BPanel
 
     public partial class Form1 : Form
     {
+        private string dbAdi = "";
+        private string firmaDomain = "";
+        private int sonTumDbId = 0;
+        private DateTime sonBugunIslenenTarih = DateTime.Today;
+        private int sonBugunIslenenId = 0;
+        private string uygulamaRengi = "";
+
+        private bool robotCalisiyor = false;
+        private bool bugunTakipAktif = false;
+        private int kategoriYukle = 0;
+        private bool sanalPosYukleniyor = false;
+        private string SonBarkod = "";
+        private int sonSiparisId = -1;
+        private int sonGosterilenOnaySayisi = 0;
+
+        private readonly Random rnd = new Random();
+        private static readonly HttpClient _http = new HttpClient();
+        private TaskCompletionSource<bool> _tcsNav;
+        private string lastFoundImageUrl;
+        private string lastUploadedPublicUrl;
+        private string _lastEngineSuccess = "";
+        private string _lastEngineTried = "";
+
+        internal static readonly string ayarKlasoru = Path.Combine(
+            Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "B2BPanel");
+        internal static readonly string ayarDosyasi = Path.Combine(ayarKlasoru, "ayarlar.json");
+
+        // dbo.Bilgisayar içindeki Web bağlantı Bilgileri kaydının BilgisayarAdi değeri.
+        private const string WebAyarKayitAdi = "Web bağlantı Bilgileri";
+
+        private string FTP_HOST => textBoxSERVERip.Text.Trim();
+        private string FTP_USER => textBoxFTPkullanici.Text.Trim();
+        private string FTP_PASS => textBoxFTPsifre.Text.Trim();
+        private const int FTP_PORT = 21;
+        internal static readonly string[] FTP_DIR_CANDIDATES = { "httpdocs/uploads/urunresimleri", "uploads/urunresimleri" };
+        private const string PUBLIC_BASE_URL = "https://renrelix.com/uploads/urunresimleri/";
+
+        public Form1()
+        {
+            InitializeComponent();
+        }
+
+        private async void Form1_Load(object sender, EventArgs e)
+        {
+            InitLogUI();
+            AyarlariOku();
+            await EnsureResimRobotWebViewReadyAsync();
+            await SiparisSayfasiniAc();
+
+            try
+            {
+                await SiteyiAc();
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("Site açılırken hata: " + ex.Message);
+            }
+
+            if (!string.IsNullOrWhiteSpace(dbAdi))
+            {
+                await KullanicilariGridDoldurAsync();
+                await LisansBilgisiGetirAsync();
+                await AnakategoriComboDoldurAsync();
+            }
+
+            BugunTakibiBaslat();
+        }
 
         private async Task KullanicilariGridDoldurAsync()
         {
@@ -210,6 +280,12 @@ WHERE KullaniciAdi = @KullaniciAdi", con))
 
             KullaniciAditextBox3.Text = text;
             KullaniciAditextBox3.SelectionStart = cursorPosition;
+        }
+
+        private void KullaniciAditextBox3_TextChanged(object sender, EventArgs e)
+        {
+            // Barkodlu giriş: button2_Click'in Barkod alanına kaydettiği değer.
+            BarkodtextBox1.Text = "_" + KullaniciAditextBox3.Text.Trim();
         }
 
         /// <summary>
@@ -841,10 +917,16 @@ SELECT @@ROWCOUNT;";
         {
             string db = veritabani ?? dbAdi;
 
-            if (string.IsNullOrWhiteSpace(dbAdi))
+            if (string.IsNullOrWhiteSpace(db))
                 throw new Exception("DB adı boş.");
+            return BaglantiCumlesi(db);
+        }
+
+        // Bağlantı cümlesinin tek yeri: sunucu adresi B2BPanel.exe.config (appSettings "SqlServer").
+        internal static string BaglantiCumlesi(string db)
+        {
             return $@"
-Data Source=203.0.113.10,1433;
+Data Source={ConfigurationManager.AppSettings["SqlServer"]};
 Initial Catalog={db};
 Integrated Security=False;
 User ID=DB_USER_PLACEHOLDER;
