@@ -27,6 +27,9 @@ namespace B2BPanel.Tests
         public Form1 Form;
         private int okunan;
 
+        // Ortam, Form1'in ayar klasörünü okumasından önce kurulur: testler kullanıcının ayar dosyasına dokunmaz.
+        static Ekran() => System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(Ortam).TypeHandle);
+
         public Ekran()
         {
             zamanlayici.Tick += (s, e) => Kapat();

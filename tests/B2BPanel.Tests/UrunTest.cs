@@ -88,6 +88,7 @@ namespace B2BPanel.Tests
                 new UrunKategori { Kategori = "Oyuncak", Alt1 = "", Alt8 = "top-" },
             };
             MethodInfo ayir = typeof(Form1).GetMethod("KategoriyeAyir", BindingFlags.Instance | BindingFlags.NonPublic);
+            using (new Ekran())
             using (var form = new Form1())
             {
                 string Ayir(string ad) => (string)ayir.Invoke(form, new object[] { ad, kategoriler });
