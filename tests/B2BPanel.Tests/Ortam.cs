@@ -2,7 +2,6 @@
 // python3-pyftpdlib paketi, 127.0.0.1:21) ve 127.0.0.1'den resim veren küçük bir HTTP sunucusu.
 // Program ayar dosyasını ve B2BPanel'in SqlServer ayarını bu makineye yönlendirir.
 using System;
-using System.Collections.Generic;
 using System.Configuration;
 using System.Data;
 using System.Data.SqlClient;
