@@ -76,7 +76,7 @@ namespace B2BPanel.Tests
         /// <summary>src/B2BPanel.sql ile yeni bir veritabanı açar.</summary>
         public static string YeniVeritabani()
         {
-            string ad = "test" + Interlocked.Increment(ref dbSayac);
+            string ad = "test" + Interlocked.Increment(ref dbSayac).ToString("D3");
             Calistir("master", "CREATE DATABASE " + ad);
             Calistir(ad, File.ReadAllText(Path.Combine(DepoKoku(), "src/B2BPanel.sql")));
             return ad;
