@@ -32,7 +32,7 @@ namespace B2BPanel
         private int sonGosterilenOnaySayisi = 0;
 
         private readonly Random rnd = new Random();
-        private static readonly HttpClient _http = new HttpClient();
+        internal static readonly HttpClient _http = new HttpClient();
         private TaskCompletionSource<bool> _tcsNav;
         private string lastFoundImageUrl;
         private string lastUploadedPublicUrl;

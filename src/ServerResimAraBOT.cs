@@ -4,7 +4,6 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Drawing;
 using System.IO;
-using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
 using System.Windows.Forms;
@@ -15,8 +14,6 @@ namespace B2BPanel
     // Sitedeki ürünün resmini değiştiren pencere (adres ya da dosyadan resim → JPG → FTP → ResimUrl)
     public partial class ServerResimAraBOT : Form
     {
-        private static readonly HttpClient _http = new HttpClient();
-
         private readonly string barkod;
         private readonly string db;
         private byte[] resimBytes;
@@ -86,7 +83,7 @@ WHERE UrunBarkod = @barkod", con))
             {
                 if (adres.StartsWith("http://", StringComparison.OrdinalIgnoreCase) ||
                     adres.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
-                    bytes = await _http.GetByteArrayAsync(adres);
+                    bytes = await Form1._http.GetByteArrayAsync(adres);
                 else
                     bytes = File.ReadAllBytes(adres);
 
