@@ -218,7 +218,7 @@ sealed class Session : IDisposable
         switch (t[0].Text.ToUpperInvariant())
         {
             case "DECLARE":
-                foreach (var d in Split(t.GetRange(1, t.Count - 1)))
+                foreach (var d in Translator.SplitCommas(t.GetRange(1, t.Count - 1)))
                 {
                     if (d.Count < 2 || d[0].Kind != K.Var) throw new TsqlError(102, $"Incorrect syntax near '{(d.Count > 0 ? d[0].Text : "DECLARE")}'.");
                     int ty = d[1].Is("AS") ? 2 : 1, eq = d.FindIndex(x => x.IsOp("="));
@@ -285,19 +285,6 @@ sealed class Session : IDisposable
 
     static List<Tok> Concat(string before, List<Tok> mid, string after) =>
         Lexer.Lex(before).Concat(mid).Concat(Lexer.Lex(after)).ToList();
-
-    static List<List<Tok>> Split(List<Tok> t)
-    {
-        var r = new List<List<Tok>> { new() };
-        int d = 0;
-        foreach (var x in t)
-        {
-            if (x.IsOp("(")) d++;
-            if (x.IsOp(")")) d--;
-            if (d == 0 && x.IsOp(",")) r.Add(new()); else r[^1].Add(x);
-        }
-        return r;
-    }
 
     SqliteCommand Command(Translator tr, string sql)
     {

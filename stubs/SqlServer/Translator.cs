@@ -82,7 +82,7 @@ sealed class Translator
         throw new TsqlError(102, "Incorrect syntax near '('.");
     }
 
-    static List<List<Tok>> SplitCommas(List<Tok> t)
+    internal static List<List<Tok>> SplitCommas(List<Tok> t)
     {
         var r = new List<List<Tok>> { new() };
         int d = 0;
