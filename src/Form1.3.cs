@@ -214,7 +214,7 @@ SELECT COUNT(*)
 FROM dbo.Musteriler
 WHERE MusteriAdi <> 'Fatura-'
   AND MusteriAdi <> 'iptalMusteri'
-  AND ISNULL(sifre, '') LIKE '%_ONAY%'", con))
+  AND ISNULL(sifre, '') NOT LIKE '%[_]ONAY%'", con))
                 {
                     await con.OpenAsync();
                     bekleyen = Convert.ToInt32(await cmd.ExecuteScalarAsync());

@@ -225,12 +225,12 @@ WHERE
         OR
         (
             @OnayDurumu = 'ONAYLI'
-            AND ISNULL(sifre, '') NOT LIKE '%_ONAY%'
+            AND ISNULL(sifre, '') LIKE '%[_]ONAY%'
         )
         OR
         (
             @OnayDurumu = 'ONAYSIZ'
-            AND ISNULL(sifre, '') LIKE '%_ONAY%'
+            AND ISNULL(sifre, '') NOT LIKE '%[_]ONAY%'
         )
     )
 ORDER BY Id DESC

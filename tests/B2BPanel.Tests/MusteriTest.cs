@@ -47,9 +47,9 @@ namespace B2BPanel.Tests
                 Assert.Equal(Color.Salmon, grid.Rows[1].DefaultCellStyle.BackColor);
                 Assert.Equal(Color.White, grid.Rows[0].DefaultCellStyle.BackColor);
 
-                ekran.Al<ComboBox>("comboBoxOnayDurumu").Text = "ONAYSIZ";
-                Assert.Equal(new[] { "Ahmet Yılmaz" }, Getir(ekran));
                 ekran.Al<ComboBox>("comboBoxOnayDurumu").Text = "ONAYLI";
+                Assert.Equal(new[] { "Ahmet Yılmaz" }, Getir(ekran));
+                ekran.Al<ComboBox>("comboBoxOnayDurumu").Text = "ONAYSIZ";
                 Assert.Equal(new[] { "Ayşe Kara", "Mehmet Demir", "Ahmet Yılmaz" }, Getir(ekran));
                 ekran.Al<ComboBox>("comboBoxOnayDurumu").Text = "";
                 ekran.Al<TextBox>("textBoxFirmaAdi").Text = "demir";
@@ -135,11 +135,13 @@ namespace B2BPanel.Tests
                 Ortam.Calistir(db, siparis, "SIPARIS");
                 Ortam.Calistir(db, siparis, "POS_TEST_ONAY");
                 Ortam.Calistir(db, siparis, "SIPARIS");
-                MusteriEkle(db, "1", "Yeni Bayi", "Bayi", "1", "x_ONAY", "");
-                MusteriEkle(db, "2", "Fatura-", "Bayi", "1", "x_ONAY", "");
+                MusteriEkle(db, "1", "Yeni Bayi", "Bayi", "1", "x", "");
+                MusteriEkle(db, "2", "Fatura-", "Bayi", "1", "x", "");
+                MusteriEkle(db, "3", "Onaylı Bayi", "Bayi", "1", "x_ONAY", "");
+                MusteriEkle(db, "4", "Diğer Bayi", "Bayi", "1", "", "");
                 Ekran.Tetikle(zamanlayici, "OnTick", System.EventArgs.Empty);
                 Assert.Equal("2 yeni sipariş var.", ekran.Mesaj());
-                Assert.Equal("1 müşteri onay bekliyor.", ekran.Mesaj());
+                Assert.Equal("2 müşteri onay bekliyor.", ekran.Mesaj());
 
                 Ekran.Tetikle(zamanlayici, "OnTick", System.EventArgs.Empty);
                 Ekran.Dondur(1000);
