@@ -57,6 +57,9 @@ namespace B2BPanel
                 return;
             }
 
+            // "-" kutuları ayırır: kelimenin içindeki "-" boşluk olur (eşleştirme ikisini aynı sayar).
+            foreach (TextBox t in new[] { textBoxk1, textBoxk2, textBoxk3, textBoxk4, textBoxk5, textBoxk6, textBoxk7, textBoxk8, textBoxk9, textBoxk10, textBoxk11, textBoxk12, textBoxk13, textBoxk14, textBoxk15 })
+                t.Text = t.Text.Replace("-", " ");
             string alt5 = textBoxk1.Text.Trim() + "-" + textBoxk2.Text.Trim() + "-" + textBoxk3.Text.Trim();
             string alt6 = textBoxk4.Text.Trim() + "-" + textBoxk5.Text.Trim() + "-" + textBoxk6.Text.Trim();
             string alt7 = textBoxk7.Text.Trim() + "-" + textBoxk8.Text.Trim() + "-" + textBoxk9.Text.Trim();

@@ -27,18 +27,18 @@ namespace B2BPanel.Tests
                 var k = Kutular(ekran);
 
                 kategori.Text = "Zeytin.";
-                k[0].Text = "zeytin"; k[1].Text = "siyah"; k[3].Text = "yeşil"; k[14].Text = "gemlik";
+                k[0].Text = "zeytin"; k[1].Text = "siyah"; k[3].Text = "yeşil-zeytin"; k[14].Text = "gemlik";
                 ekran.Tikla("buttonKategoriDegis");
                 Assert.Equal("Kategori kaydı/güncellemesi başarılı.", ekran.Mesaj());
                 Ekran.Bekle(() => kategori.Items.Count == 1);
                 Assert.Equal("Zeytin", kategori.Items[0]);
-                Assert.Equal(new object[] { "zeytin-siyah-", "yeşil--", "--", "--", "--gemlik" },
+                Assert.Equal(new object[] { "zeytin-siyah-", "yeşil zeytin--", "--", "--", "--gemlik" },
                     Ortam.Tablo(db, "SELECT Alt5, Alt6, Alt7, Alt8, Alt9 FROM dbo.UrunKategori WHERE Kategori = N'Zeytin'").Rows[0].ItemArray);
                 Assert.All(k, t => Assert.Equal("", t.Text));
 
                 kategori.SelectedIndex = 0;
                 Ekran.Bekle(() => k[14].Text == "gemlik");
-                Assert.Equal(new[] { "zeytin", "siyah", "", "yeşil" }, k.Take(4).Select(t => t.Text));
+                Assert.Equal(new[] { "zeytin", "siyah", "", "yeşil zeytin", "" }, k.Take(5).Select(t => t.Text));
 
                 ekran.Tikla("button1");
                 Assert.Equal("'Zeytin' kategorisini silmek istediğinize emin misiniz?", ekran.Mesaj());
