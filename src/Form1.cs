@@ -280,6 +280,12 @@ WHERE KullaniciAdi = @KullaniciAdi", con))
 
             KullaniciAditextBox3.Text = text;
             KullaniciAditextBox3.SelectionStart = cursorPosition;
+
+            // Basılan tuş kutuya henüz girmedi: o da aynı kurala göre çevrilir, boşluksa girmez.
+            int harf = "çÇğĞıİöÖşŞüÜ".IndexOf(e.KeyChar);
+            if (harf >= 0)
+                e.KeyChar = "cCgGiIoOsSuU"[harf];
+            e.Handled = e.KeyChar == ' ';
         }
 
         private void KullaniciAditextBox3_TextChanged(object sender, EventArgs e)
