@@ -11,7 +11,6 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using Microsoft.Web.WebView2.Core;
 using Newtonsoft.Json.Linq;
-using JsonSerialization = Newtonsoft.Json.JsonSerializer;
 
 
 namespace B2BPanel
