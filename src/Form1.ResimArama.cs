@@ -490,12 +490,12 @@ WHERE MusteriAdi <> 'Fatura-'
                 string clickResult = await webViewResimRobot.CoreWebView2.ExecuteScriptAsync(clickScript);
                 if (clickResult != null && clickResult.Contains("false")) continue;
 
-                await Delay2xAsync(2200, 5200);
+                await RandomDelayAsync(2200, 5200);
 
                 if (await IsBotOrCaptchaPageAsync())
                 {
                     Log("Yandex captcha/robot çıktı ⚠️");
-                    await Delay2xAsync(2200, 4000);
+                    await RandomDelayAsync(2200, 4000);
                 }
 
                 string getViewerScript = @"
@@ -570,7 +570,7 @@ WHERE MusteriAdi <> 'Fatura-'
                     break;
                 }
 
-                await Delay2xAsync(2900, 4800);
+                await RandomDelayAsync(2900, 4800);
             }
 
             return imageUrl;
@@ -612,12 +612,12 @@ WHERE MusteriAdi <> 'Fatura-'
                 string clickResult = await webViewResimRobot.CoreWebView2.ExecuteScriptAsync(clickScript);
                 if (clickResult != null && clickResult.Contains("false")) continue;
 
-                await Delay2xAsync(1800, 3600);
+                await RandomDelayAsync(1800, 3600);
 
                 if (await IsBotOrCaptchaPageAsync())
                 {
                     Log("Bing captcha/robot çıktı ⚠️");
-                    await Delay2xAsync(1000, 1800);
+                    await RandomDelayAsync(1000, 1800);
                 }
 
                 string getScript = @"
@@ -682,7 +682,7 @@ WHERE MusteriAdi <> 'Fatura-'
                     break;
                 }
 
-                await Delay2xAsync(600, 1200);
+                await RandomDelayAsync(600, 1200);
             }
 
             return imageUrl;

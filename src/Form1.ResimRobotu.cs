@@ -294,7 +294,7 @@ ORDER BY GirisTarihi ASC, UrunId ASC;
                     urun.UrunBarkod + ".jpg"
                 );
 
-                await Delay2xAsync(250, 600);
+                await RandomDelayAsync(250, 600);
                 return;
             }
 
@@ -323,7 +323,7 @@ ORDER BY GirisTarihi ASC, UrunId ASC;
                 if (string.IsNullOrWhiteSpace(lastFoundImageUrl))
                 {
                     Log($"Deneme {deneme}: Resim bulunamadı.");
-                    await Delay2xAsync(1200, 2500);
+                    await RandomDelayAsync(1200, 2500);
                     continue;
                 }
 
@@ -353,7 +353,7 @@ ORDER BY GirisTarihi ASC, UrunId ASC;
                 else
                 {
                     Log($"Deneme {deneme}: FTP/dönüştürme başarısız. Sonraki resim denenecek.");
-                    await Delay2xAsync(1800, 3600);
+                    await RandomDelayAsync(1800, 3600);
                 }
             }
 
@@ -363,9 +363,9 @@ ORDER BY GirisTarihi ASC, UrunId ASC;
             }
 
             // ürün geçiş bekleme
-            await Delay2xAsync(2700, 5400);
+            await RandomDelayAsync(2700, 5400);
         }
-        private Task Delay2xAsync(int minMs, int maxMs)
+        private Task RandomDelayAsync(int minMs, int maxMs)
         {
             int min = Math.Max(2, minMs);
             int max = Math.Max(min + 1, (maxMs + 1));
@@ -509,7 +509,7 @@ ORDER BY GirisTarihi ASC, UrunId ASC;
                 throw new TimeoutException("Sayfa yükleme zaman aşımı: " + url);
 
             // 🔴 EK BEKLEME (KRİTİK)
-            await Delay2xAsync(1200, 2200);
+            await RandomDelayAsync(1200, 2200);
 
             if (await IsGoogleConsentPageAsync())
             {
@@ -548,7 +548,7 @@ ORDER BY GirisTarihi ASC, UrunId ASC;
             var done = await Task.WhenAny(_tcsNav.Task, Task.Delay(30000));
             if (done != _tcsNav.Task) throw new TimeoutException("Images mode navigation timeout");
 
-            await Delay2xAsync(2000, 3500);
+            await RandomDelayAsync(2000, 3500);
         }
         private async Task<bool> IsGoogleConsentPageAsync()
         {
