@@ -650,7 +650,7 @@ namespace B2BPanel
             comboBoxAnakategori.SelectedIndexChanged += comboBoxAnakategori_SelectedIndexChanged;
             comboBoxAnakategori.KeyDown += comboBoxAnakategori_KeyDown;
             comboBoxAnakategori.Enter += comboBoxAnakategori_Enter;
-            comboBoxAnakategori.Leave += textBoxAnakategori_Leave;
+            comboBoxAnakategori.Leave += comboBoxAnakategori_Leave;
             // button1
             button1.Location = new Point(384, 431);
             button1.Name = "button1";

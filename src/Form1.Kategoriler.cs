@@ -151,7 +151,7 @@ END
             kategoriYukle = 0;
         }
 
-        private async void textBoxAnakategori_Leave(object sender, EventArgs e)
+        private async void comboBoxAnakategori_Leave(object sender, EventArgs e)
         {
             await KategoriVarsaTextBoxlariDoldurAsync();
         }
