@@ -447,7 +447,7 @@ WHERE UrunId = @UrunId", con))
                     stream.Write(imageBytes, 0, imageBytes.Length);
                 }
 
-                using (var response = (FtpWebResponse)request.GetResponse())
+                using (var response = request.GetResponse())
                 {
                 }
             }

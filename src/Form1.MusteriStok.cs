@@ -582,7 +582,7 @@ WHERE S.Sira > 1;
 
                             using (SqlCommand cmd = new SqlCommand(sql, con, tr))
                             {
-                                int sonuc = await cmd.ExecuteNonQueryAsync();
+                                await cmd.ExecuteNonQueryAsync();
                             }
 
                             tr.Commit();

@@ -738,8 +738,8 @@ WHERE MusteriAdi <> 'Fatura-'
             try
             {
                 var result = await DownloadImageBytesSafeAsync(imageUrl);
-                downloaded = result.Item1;
-                contentType = result.Item2;
+                downloaded = result.bytes;
+                contentType = result.contentType;
 
                 if (downloaded == null || downloaded.Length < 500)
                 {
@@ -846,7 +846,7 @@ WHERE MusteriAdi <> 'Fatura-'
                     await reqStream.WriteAsync(data, 0, data.Length);
                 }
 
-                using (var resp = (System.Net.FtpWebResponse)await req.GetResponseAsync())
+                using (var resp = await req.GetResponseAsync())
                 {
                     return true;
                 }
@@ -1069,7 +1069,7 @@ WHERE Id = 1", con))
                 await stream.WriteAsync(veri, 0, veri.Length);
             }
 
-            using (var response = (System.Net.FtpWebResponse)await request.GetResponseAsync())
+            using (var response = await request.GetResponseAsync())
             {
             }
         }

@@ -306,8 +306,6 @@ ORDER BY GirisTarihi ASC, UrunId ASC;
 
             Log("Sunucuda yok ❌ -> Arama başlıyor...");
 
-            string searchQuery = urun.UrunAdi;
-
             // ------------------------------------------------------------
             // 3️⃣ RESİM BULMA + FTP + DB GÜNCELLEME
             // ------------------------------------------------------------
@@ -318,7 +316,7 @@ ORDER BY GirisTarihi ASC, UrunId ASC;
             {
                 Log($"Resim denemesi {deneme}/5 başlıyor...");
 
-                lastFoundImageUrl = await SearchAndExtractWeightedAsync(searchQuery);
+                lastFoundImageUrl = await SearchAndExtractWeightedAsync(urun.UrunAdi);
 
                 if (string.IsNullOrWhiteSpace(lastFoundImageUrl))
                 {

@@ -790,14 +790,13 @@ SELECT @@ROWCOUNT;";
 
                 // WebView event'i içinde UI açıyoruz.
                 // Bunu Invoke ile ana UI thread'e devrediyoruz.
-                string secilenBarkod = barkod;
                 string secilenDb = dbAdi;
 
                 this.BeginInvoke(new Action(async () =>
                 {
                     try
                     {
-                        using (ServerResimAraBOT resimTaraBOT = new ServerResimAraBOT(secilenBarkod, secilenDb))
+                        using (ServerResimAraBOT resimTaraBOT = new ServerResimAraBOT(barkod, secilenDb))
                         {
                             DialogResult result = resimTaraBOT.ShowDialog(this);
 
@@ -806,7 +805,7 @@ SELECT @@ROWCOUNT;";
                                 if (webViewSite != null && webViewSite.CoreWebView2 != null)
                                 {
                                     string guvenliBarkod =
-                                        JsonConvert.SerializeObject(secilenBarkod);
+                                        JsonConvert.SerializeObject(barkod);
 
                                     string script = @"
 (function() {
